@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using System.Threading;
 using System.Data.SqlClient;
 using System.Reflection;
+using System.Configuration;
 
 using Obrerix.Common.DBAccessBroker;
 
@@ -119,7 +120,7 @@ namespace FrmTestSourceCode
         private static void GetTable(object obj)
         {
             DataTable dataTable = new DataTable();
-            string connStr = @"Initial Catalog=My;Data Source=db-host.example\SQLEXPRESS;Integrated Security=True;";
+            string connStr = ConfigurationManager.ConnectionStrings["My"].ConnectionString;
             // The using block closes the connection even when Open or Fill throws. The exception
             // still reaches the caller's catch.
             using (SqlConnection conn = new SqlConnection(connStr))

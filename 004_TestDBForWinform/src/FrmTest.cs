@@ -6,6 +6,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using Obrerix.Common.DBAccessBroker;
 using System.Threading;
+using System.Configuration;
 
 namespace TestDBForWinform
 {
@@ -72,9 +73,8 @@ namespace TestDBForWinform
         static void GetTable(object obj)
         {
             DataTable dt = new DataTable();
-            string connString = "Initial Catalog=My;Data Source=dbhost.example\\SQLEXPRESS;Integrated Security=True;";
+            string connString = ConfigurationManager.ConnectionStrings["My"].ConnectionString;
             // Disposing closes the connection each call, so every call opens a connection again.
-            // Integrated Security logs in as the Windows account running the tool.
             using (SqlConnection conn = new SqlConnection(connString))
             {
                 conn.Open();

@@ -821,11 +821,11 @@ namespace Obrerix.Common.DBAccess
 
             if (cmdType == CommandType.StoredProcedure)
             {
-                object objStoredProc = dbEngine.RetrieveByStoredProc(cmdText, BaseEnum.eReturnDataType.SingleValue);
+                object objStoredProc = dbEngine.RetrieveByStoredProc(cmdText, BaseEnum.eReturnDataType.SingleString);
                 dbEngine.EndTrans(); 
                 return objStoredProc;
             }
-            object objSQL = dbEngine.RetrieveBySQL(cmdText, BaseEnum.eReturnDataType.SingleValue);
+            object objSQL = dbEngine.RetrieveBySQL(cmdText, BaseEnum.eReturnDataType.SingleString);
             dbEngine.EndTrans();
             return objSQL;
         }
@@ -903,35 +903,35 @@ namespace Obrerix.Common.DBAccess
             switch (sqlDBType)
             {
                 case SqlDbType.BigInt:
-                    return BaseEnum.eDataType .DT_LONG;
+                    return BaseEnum.eDataType .Bigint;
                 case SqlDbType.Binary:
-                    return BaseEnum.eDataType.DT_BIT;
+                    return BaseEnum.eDataType.Binary;
                 case SqlDbType.Bit:
-                    return BaseEnum.eDataType.DT_BOOL;
+                    return BaseEnum.eDataType.Bit;
                 case SqlDbType.Char:
-                    return BaseEnum.eDataType.DT_STRING;
+                    return BaseEnum.eDataType.Char;
                 case SqlDbType.DateTime:
-                    return BaseEnum.eDataType.DT_DATETIME;
+                    return BaseEnum.eDataType.DateTime;
                 case SqlDbType.Decimal:
-                    return BaseEnum.eDataType.DT_DEC;
+                    return BaseEnum.eDataType.Decimal;
                 case SqlDbType.Float:
-                    return BaseEnum.eDataType.DT_DOUBLE;
+                    return BaseEnum.eDataType.Float;
                 case SqlDbType.Int:
-                    return BaseEnum.eDataType.DT_INT;
+                    return BaseEnum.eDataType.Integer;
                 case SqlDbType.Money:
-                    return BaseEnum.eDataType.DT_MONEY;
+                    return BaseEnum.eDataType.Money;
                 case SqlDbType.NVarChar:
-                    return BaseEnum.eDataType.DT_SHORTSTRING;
+                    return BaseEnum.eDataType.NVarchar;
                 case SqlDbType.SmallInt:
-                    return BaseEnum.eDataType.DT_SHORT;
+                    return BaseEnum.eDataType.Smallint;
                 case SqlDbType.TinyInt:
-                    return BaseEnum.eDataType.DT_TINYLNT;
+                    return BaseEnum.eDataType.Tinyint;
                 case SqlDbType.VarChar:
-                    return BaseEnum.eDataType.DT_VARCHAR;
+                    return BaseEnum.eDataType.Varchar;
                 case SqlDbType.Date:
-                    return BaseEnum.eDataType.DT_DATE;
+                    return BaseEnum.eDataType.Date;
                 case SqlDbType.Time:
-                    return BaseEnum.eDataType.DT_TIME;
+                    return BaseEnum.eDataType.Time;
                 default:
                     throw  new Exception(string .Format("Don't support type {0}", sqlDBType.ToString() ));
             }

@@ -440,7 +440,7 @@ namespace Obrerix.DBUtils
                 break;
               case BaseEnum.eDataType.Varchar:
                 oParam.SqlDbType = SqlDbType.VarChar;
-                // Only the Varchar, Char, VarBinary and NVarchar cases use the size given to
+                // Only the Varchar, Char, Binary and NVarchar cases use the size given to
                 // AddOutputParameters. Every other type ignores it.
                 oParam.Size = Convert.ToInt32(this.marrOutParamSize[i]);
                 break;
@@ -448,7 +448,7 @@ namespace Obrerix.DBUtils
                 oParam.SqlDbType = SqlDbType.Char;
                 oParam.Size = Convert.ToInt32(this.marrOutParamSize[i]);
                 break;
-              case BaseEnum.eDataType.Datetime:
+              case BaseEnum.eDataType.DateTime:
                 oParam.SqlDbType = SqlDbType.DateTime;
                 break;
               case BaseEnum.eDataType.Bit:
@@ -460,13 +460,13 @@ namespace Obrerix.DBUtils
               case BaseEnum.eDataType.Money:
                 oParam.SqlDbType = SqlDbType.Money;
                 break;
-              case BaseEnum.eDataType.VarBinary:
-                // VarBinary is sent as the fixed-length Binary type, with the size given by the
+              case BaseEnum.eDataType.Binary:
+                // Binary is sent as the fixed-length Binary type, with the size given by the
                 // caller.
                 oParam.SqlDbType = SqlDbType.Binary;
                 oParam.Size = Convert.ToInt32(this.marrOutParamSize[i]);
                 break;
-              case BaseEnum.eDataType.BigInt:
+              case BaseEnum.eDataType.Bigint:
                 oParam.SqlDbType = SqlDbType.BigInt;
                 break;
               case BaseEnum.eDataType.NVarchar:
@@ -476,10 +476,10 @@ namespace Obrerix.DBUtils
               case BaseEnum.eDataType.Time:
                 oParam.SqlDbType = SqlDbType.Time;
                 break;
-              case BaseEnum.eDataType.SmallInt:
+              case BaseEnum.eDataType.Smallint:
                 oParam.SqlDbType = SqlDbType.SmallInt;
                 break;
-              case BaseEnum.eDataType.TinyInt:
+              case BaseEnum.eDataType.Tinyint:
                 oParam.SqlDbType = SqlDbType.TinyInt;
                 break;
               case BaseEnum.eDataType.Float:
@@ -575,18 +575,18 @@ namespace Obrerix.DBUtils
 
         SqlDataAdapter objSqlDataAdapter = new SqlDataAdapter();
         objSqlDataAdapter.SelectCommand = this.mobjCmd;
-        // Only the first result set, the table named "SearchResult", is used for the Value,
-        // Collection and DataTable return types. Further result sets appear only in the returned
+        // Only the first result set, the table named "SearchResult", is used for the SingleString,
+        // Dictionary and DataTable return types. Further result sets appear only in the returned
         // DataSet.
         objSqlDataAdapter.Fill(ds, "SearchResult");
 
         //Fetch the return output according to the output type.
-        if (eReturnDataType == BaseEnum.eReturnDataType.Value)
+        if (eReturnDataType == BaseEnum.eReturnDataType.SingleString)
         {
-          // An empty result gives an empty string for the Value type, not null.
+          // An empty result gives an empty string for the SingleString type, not null.
           if (ds.Tables[0].Rows.Count != 0)
           {
-            // Value mode accepts exactly one row with one column. Any wider or longer result
+            // SingleString mode accepts exactly one row with one column. Any wider or longer result
             // throws, and it then takes the general catch path, which closes the connection.
             if (ds.Tables[0].Rows.Count > 1 || ds.Tables[0].Columns.Count > 1)
             {
@@ -597,7 +597,7 @@ namespace Obrerix.DBUtils
             strValue = ds.Tables[0].Rows[0][0].ToString();
           }
         }
-        else if (eReturnDataType == BaseEnum.eReturnDataType.Collection)
+        else if (eReturnDataType == BaseEnum.eReturnDataType.Dictionary)
         {
           dicMessageCollections = new System.Collections.Generic.Dictionary<int, DataRow>();
           foreach (DataRow dr in ds.Tables[0].Rows)
@@ -623,12 +623,12 @@ namespace Obrerix.DBUtils
         {
           objRetriveValue = ds;
         }
-        else if (eReturnDataType == BaseEnum.eReturnDataType.Value)
+        else if (eReturnDataType == BaseEnum.eReturnDataType.SingleString)
         {
           ds = null;
           objRetriveValue = strValue;
         }
-        else if (eReturnDataType == BaseEnum.eReturnDataType.Collection)
+        else if (eReturnDataType == BaseEnum.eReturnDataType.Dictionary)
         {
           ds = null;
           objRetriveValue = dicMessageCollections;
@@ -713,7 +713,7 @@ namespace Obrerix.DBUtils
         objSqlDataAdapter.Fill(ds, "SearchResult");
 
         //Fetch the return output according to the output type.
-        if (eReturnDataType == BaseEnum.eReturnDataType.Value)
+        if (eReturnDataType == BaseEnum.eReturnDataType.SingleString)
         {
           if (ds.Tables[0].Rows.Count != 0)
           {
@@ -724,7 +724,7 @@ namespace Obrerix.DBUtils
             strValue = ds.Tables[0].Rows[0][0].ToString();
           }
         }
-        else if (eReturnDataType == BaseEnum.eReturnDataType.Collection)
+        else if (eReturnDataType == BaseEnum.eReturnDataType.Dictionary)
         {
           dicMessageCollections = new System.Collections.Generic.Dictionary<int, DataRow>();
           foreach (DataRow dr in ds.Tables[0].Rows)
@@ -747,12 +747,12 @@ namespace Obrerix.DBUtils
         {
           objRetriveValue = ds;
         }
-        else if (eReturnDataType == BaseEnum.eReturnDataType.Value)
+        else if (eReturnDataType == BaseEnum.eReturnDataType.SingleString)
         {
           ds = null;
           objRetriveValue = strValue;
         }
-        else if (eReturnDataType == BaseEnum.eReturnDataType.Collection)
+        else if (eReturnDataType == BaseEnum.eReturnDataType.Dictionary)
         {
           ds = null;
           objRetriveValue = dicMessageCollections;
