@@ -214,10 +214,7 @@ namespace Obrerix.BaseUtils
 
             if (oXmlDoc.GetElementsByTagName(strParentTag).Count != 0)
             {
-                // The count above is taken on the whole document and this search starts from the
-                // root element, so a parent tag that is the root itself is found by the count but
-                // not here.
-                oXmlNodeList = oXmlDoc.DocumentElement.GetElementsByTagName(strParentTag);
+                oXmlNodeList = oXmlDoc.GetElementsByTagName(strParentTag);
                 strOuterXml = oXmlNodeList.Item(0).OuterXml;
                 // Reloading the parent's outer XML as a new document confines the child search
                 // that follows to this one parent.

@@ -42,9 +42,9 @@ namespace Obrerix.BaseUtils
 
         public const string strEmptyXmlPathSP = "[" + strErrNum_ExecuteStoredProc_1 + "] " +
             strQueryEngineNode + "." + strExecuteStoredProc + ": XML Path is empty, please provides correct XML path. " + strContact;
-        public const string strEmptySystemNameSP = "[" + strErrNum_ExecuteStoredProc_1 + "] " +
+        public const string strEmptySystemNameSP = "[" + strErrNum_ExecuteStoredProc_2 + "] " +
             strQueryEngineNode + "." + strExecuteStoredProc + ": System Name is empty, please provides correct System Name that configured in XML configuration file. " + strContact;
-        public const string strSingleValSP = "[" + strErrNum_ExecuteStoredProc_1 + "] " +
+        public const string strSingleValSP = "[" + strErrNum_ExecuteStoredProc_3 + "] " +
             strQueryEngineNode + "." + strExecuteStoredProc + ": Unable to return multiple columns/rows in single value return type. Please check your Stored Procedures.";
 
         public const string strEmptyOutParamVal = "[" + strErrNum_GetOutputParamValue_1 + "] " +

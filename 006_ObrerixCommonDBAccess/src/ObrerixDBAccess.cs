@@ -731,6 +731,7 @@ namespace Obrerix.Common.DBAccess
                 if (cmdType == CommandType.StoredProcedure)
                 {
                     blnSuccess = SingleDBE.ExecuteStoredProc(cmdText);
+                    GetOutputValues(SingleDBE, commandParameters);
                 }
                 else
                 {
@@ -775,6 +776,7 @@ namespace Obrerix.Common.DBAccess
                 if (cmdType == CommandType.StoredProcedure)
                 {
                     blnSuccess = dbEngine.ExecuteStoredProc(cmdText);
+                    GetOutputValues(dbEngine, commandParameters);
                 }
                 else
                 {
@@ -800,11 +802,17 @@ namespace Obrerix.Common.DBAccess
         }
 
         /// <summary>
-        /// Always returns null. No reader is produced by this class.
+        /// Opens its own connection for the connection info; closing the returned reader closes it.
         /// </summary>
         public DbDataReader ExecuteReader(CommandType cmdType, string cmdText, SqlParameter[] commandParameters)
         {
-            return null;
+            SqlConnection conn = new SqlConnection(!string.IsNullOrEmpty(dbConnInfo.ConnectionString) ? dbConnInfo.ConnectionString
+                : new Obrerix.BaseUtils.Common().GetConnString(dbConnInfo.ConfigFile, dbConnInfo.SystemName, dbConnInfo.IsConnStrEncrypted, dbConnInfo.ConnStringNode));
+            SqlCommand cmd = new SqlCommand(cmdText, conn);
+            cmd.CommandType = cmdType;
+            PrepareCommand(cmd, commandParameters);
+            conn.Open();
+            return new SqlDataReaderWrapper(cmd.ExecuteReader(), conn);
         }
 
         /// <summary>
@@ -890,6 +898,23 @@ namespace Obrerix.Common.DBAccess
                         dbEngine.AddParameters(commandParameters[index].ParameterName,objParaValue);
                     }
                    
+                }
+            }
+        }
+
+        /// <summary>
+        /// Gives each output parameter the value the stored procedure returned for it.
+        /// </summary>
+        private void GetOutputValues(DBEngine dbEngine, SqlParameter[] commandParameters)
+        {
+            if (commandParameters != null)
+            {
+                foreach (SqlParameter parm in commandParameters)
+                {
+                    if (parm.Direction == ParameterDirection.Output)
+                    {
+                        parm.Value = dbEngine.GetOutputParamValue(parm.ParameterName);
+                    }
                 }
             }
         }

@@ -265,6 +265,7 @@ namespace Obrerix.CommonUtils
         public static void ResetLanguage(MsgConstant.eLanguageCulture lang)
         {
             string culture = ConfigurationSettings.AppSettings["LanguageCulture" + (int)lang];
+            System.Threading.Thread.CurrentThread.CurrentUICulture = new System.Globalization.CultureInfo(culture);
         }
 
         #region Clean Up

@@ -495,8 +495,11 @@ namespace Obrerix.DBUtils
 
         if (this.marrOutParamName != null && this.marrOutDataType != null && this.marrOutParamSize != null)
         {
-          // mobjParamCol refers to the command's own parameter collection, not to a separate list.
+          // mobjParamCol keeps this command's parameters; the next statements run on a new command,
+          // so ClearVariableValue does not empty the kept collection.
           this.mobjParamCol = this.mobjCmd.Parameters;
+          this.mobjCmd = this.mobjCn.CreateCommand();
+          this.mobjCmd.Transaction = this.mobjTrn;
         }
 
         //Clear the parameter in the common class
