@@ -1,0 +1,125 @@
+using System;
+using System.Data.SqlClient;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using Obrerix.Common.Logging;
+using Xunit;
+
+namespace BackEnd.Tests
+{
+    /// <summary>
+    /// Through the LoggingManager section of this project's App.config: "txt" (Error and Warning,
+    /// a file per level), "xml" (source XmlSource, suffix sfx), "event" (source BackEndTests) and
+    /// "sql" (Information and Exception rows in dbo.AppLog over the SQL Server stand-in).
+    /// </summary>
+    public class LoggingTests
+    {
+        private static readonly string EventFolder = Path.GetFullPath("TestEventLog");
+
+        static LoggingTests()
+        {
+            Environment.SetEnvironmentVariable("MONO_EVENTLOG_TYPE", "local:" + EventFolder);
+        }
+
+        private static string Wait(string path, string expected)
+        {
+            for (int i = 0; i < 100; i++)
+            {
+                if (File.Exists(path))
+                {
+                    try
+                    {
+                        string text = File.ReadAllText(path);
+                        if (text.Contains(expected)) return text;
+                    }
+                    catch (IOException) { }
+                }
+                Thread.Sleep(50);
+            }
+            return File.Exists(path) ? File.ReadAllText(path) : "";
+        }
+
+        private static string LogFile(string name)
+        {
+            return Path.Combine(Path.GetFullPath("TestLogs"), name + "." + DateTime.Now.ToString("yyyyMMdd"));
+        }
+
+        private static string SqlRow(string message)
+        {
+            using (SqlConnection conn = new SqlConnection(DbFixture.ConnStr))
+            {
+                conn.Open();
+                SqlCommand cmd = new SqlCommand("SELECT LogLevel || '/' || LogSource || '/' || LogMessage FROM dbo.AppLog WHERE LogMessage LIKE @M", conn);
+                cmd.Parameters.AddWithValue("@M", "%" + message + "%");
+                return (string)cmd.ExecuteScalar();
+            }
+        }
+
+        [Fact]
+        public void WriteLog_MessageWithArguments_GoesToTheFileOfItsLevel()
+        {
+            string id = Guid.NewGuid().ToString();
+            LoggingManager.WriteLog(LogLevel.Error, "order {0} failed", id);
+            string text = Wait(LogFile("txt.Error") + ".log", id);
+            Assert.Contains("== Error ======", text);
+            Assert.Contains("order " + id + " failed\r\n", text);
+            Assert.Null(SqlRow(id));
+        }
+
+        [Fact]
+        public void WriteLog_SeparatorWithParts_AndTheLevelFilter()
+        {
+            string id = Guid.NewGuid().ToString();
+            LoggingManager.WriteLog(LogLevel.Warning, LogSeparator.CreateInstance("|"), id, "b");
+            Assert.Contains(id + "|b|", Wait(LogFile("txt.Warning") + ".log", id));
+            LoggingManager.WriteLog(LogLevel.Information, "info {0}", id);
+            Assert.Equal("Information//info " + id + "\r\n", SqlRow("info " + id));
+            Assert.False(File.Exists(LogFile("txt.Information") + ".log") && File.ReadAllText(LogFile("txt.Information") + ".log").Contains(id));
+        }
+
+        [Fact]
+        public void WriteLog_Exception_WritesTraceAndMessageRow()
+        {
+            string id = Guid.NewGuid().ToString();
+            try { throw new InvalidOperationException(id); }
+            catch (Exception ex) { LoggingManager.WriteLog(ex); }
+            string row = SqlRow(id);
+            Assert.StartsWith("Exception//", row);
+            Assert.EndsWith(id + "\r\n", row);
+        }
+
+        [Fact]
+        public void WriteLog_WithSource_WritesXmlUnderTheSourceFolder()
+        {
+            string id = "N" + Guid.NewGuid().ToString("N");
+            LoggingManager.WriteLog("XmlSource", LogLevel.Information, "<Order><Id>{0}</Id></Order>", id);
+            string text = Wait(Path.Combine(Path.GetFullPath("TestLogs"), "XmlSource", "xml.sfx." + DateTime.Now.ToString("yyyyMMdd") + ".xml"), id);
+            Assert.Contains("<Id>" + id + "</Id>", text);
+            Assert.Contains("<Information>", text);
+            Assert.Null(SqlRow(id));
+        }
+
+        [Fact]
+        public void WriteLog_WithSource_WritesToTheEventLog()
+        {
+            string id = Guid.NewGuid().ToString();
+            LoggingManager.WriteLog("BackEndTests", LogLevel.Error, "event {0}", id);
+            EventLogEntry entry = EventLog.GetEventLogs().SelectMany(log => log.Entries.Cast<EventLogEntry>())
+                .FirstOrDefault(e => e.Message.Contains(id));
+            Assert.NotNull(entry);
+            Assert.Equal("BackEndTests", entry.Source);
+            Assert.Equal(EventLogEntryType.Error, entry.EntryType);
+        }
+
+        [Fact]
+        public void CreateInstance_ClonesTheConfiguredWriters()
+        {
+            FileLogging first = (FileLogging)LoggingManager.CreateInstance();
+            Assert.Equal("txt", first.LogFileName);
+            Assert.Equal("BackEndTests", LoggingManager.CreateInstance<SystemEventLogging>().LogSource);
+            Assert.Equal("dbo.AppLog", LoggingManager.CreateInstance<SQLServerLogging>().LogSQLTable);
+        }
+    }
+}
