@@ -272,6 +272,15 @@ namespace BackEnd.Tests
         }
 
         [Fact]
+        public void DirectQueries_002And004_ReadTheConnectionStringSetting()
+        {
+            foreach (Type form in new[] { typeof(FrmTestSourceCode.frmTest), typeof(TestDBForWinform.FrmTest) })
+            {
+                form.GetMethod("GetTable", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Invoke(null, new object[] { null });
+            }
+        }
+
+        [Fact]
         public void TransactionMethods_LeaveTheBrokerUsable()
         {
             IDBAccess broker = DBBrokerManager.CurrentBroker;

@@ -23,22 +23,26 @@ namespace BackEnd.Tests
             Environment.SetEnvironmentVariable("MONO_EVENTLOG_TYPE", "local:" + EventFolder);
         }
 
-        private static string Wait(string path, string expected)
+        private static long Length(string path)
         {
-            for (int i = 0; i < 100; i++)
+            return File.Exists(path) ? new FileInfo(path).Length : 0;
+        }
+
+        /// <summary>
+        /// File writes are queued on the thread pool, and Mono refuses a second open of a file that
+        /// is being written: the file is opened only once it has grown, and again while it is busy.
+        /// </summary>
+        private static string Wait(string path, long before, string expected)
+        {
+            string text = "";
+            for (int i = 0; i < 200 && !text.Contains(expected); i++)
             {
-                if (File.Exists(path))
-                {
-                    try
-                    {
-                        string text = File.ReadAllText(path);
-                        if (text.Contains(expected)) return text;
-                    }
-                    catch (IOException) { }
-                }
                 Thread.Sleep(50);
+                if (Length(path) <= before) continue;
+                try { text = File.ReadAllText(path); }
+                catch (IOException) { }
             }
-            return File.Exists(path) ? File.ReadAllText(path) : "";
+            return text;
         }
 
         private static string LogFile(string name)
@@ -61,8 +65,10 @@ namespace BackEnd.Tests
         public void WriteLog_MessageWithArguments_GoesToTheFileOfItsLevel()
         {
             string id = Guid.NewGuid().ToString();
+            string path = LogFile("txt.Error") + ".log";
+            long before = Length(path);
             LoggingManager.WriteLog(LogLevel.Error, "order {0} failed", id);
-            string text = Wait(LogFile("txt.Error") + ".log", id);
+            string text = Wait(path, before, id);
             Assert.Contains("== Error ======", text);
             Assert.Contains("order " + id + " failed\r\n", text);
             Assert.Null(SqlRow(id));
@@ -72,11 +78,13 @@ namespace BackEnd.Tests
         public void WriteLog_SeparatorWithParts_AndTheLevelFilter()
         {
             string id = Guid.NewGuid().ToString();
+            string path = LogFile("txt.Warning") + ".log";
+            long before = Length(path);
             LoggingManager.WriteLog(LogLevel.Warning, LogSeparator.CreateInstance("|"), id, "b");
-            Assert.Contains(id + "|b|", Wait(LogFile("txt.Warning") + ".log", id));
+            Assert.Contains(id + "|b|", Wait(path, before, id));
             LoggingManager.WriteLog(LogLevel.Information, "info {0}", id);
             Assert.Equal("Information//info " + id + "\r\n", SqlRow("info " + id));
-            Assert.False(File.Exists(LogFile("txt.Information") + ".log") && File.ReadAllText(LogFile("txt.Information") + ".log").Contains(id));
+            Assert.False(File.Exists(LogFile("txt.Information") + ".log"));
         }
 
         [Fact]
@@ -94,8 +102,10 @@ namespace BackEnd.Tests
         public void WriteLog_WithSource_WritesXmlUnderTheSourceFolder()
         {
             string id = "N" + Guid.NewGuid().ToString("N");
+            string path = Path.Combine(Path.GetFullPath("TestLogs"), "XmlSource", "xml.sfx." + DateTime.Now.ToString("yyyyMMdd") + ".xml");
+            long before = Length(path);
             LoggingManager.WriteLog("XmlSource", LogLevel.Information, "<Order><Id>{0}</Id></Order>", id);
-            string text = Wait(Path.Combine(Path.GetFullPath("TestLogs"), "XmlSource", "xml.sfx." + DateTime.Now.ToString("yyyyMMdd") + ".xml"), id);
+            string text = Wait(path, before, id);
             Assert.Contains("<Id>" + id + "</Id>", text);
             Assert.Contains("<Information>", text);
             Assert.Null(SqlRow(id));
