@@ -70,7 +70,7 @@ class Session
             {
                 byte[] msg = ReadMessage(out byte type, out byte status);
                 if (msg == null) break;
-                if ((status & 0x18) != 0 && tx != null)
+                if ((status & 0x08) != 0 && tx != null)
                 {
                     // RESETCONNECTION: a pooled connection is being reused; drop open work.
                     tx.Rollback();
