@@ -178,6 +178,7 @@ class Session
     {
         uint tdsVersion = BitConverter.ToUInt32(msg, 4);
         int requestedSize = BitConverter.ToInt32(msg, 8);
+        bool sizeAccepted = requestedSize >= 512 && requestedSize <= 32767;
         string user = LoginString(msg, 40), database = LoginString(msg, 68);
         byte[] pw = new byte[BitConverter.ToUInt16(msg, 46) * 2];
         int pwOffset = BitConverter.ToUInt16(msg, 44);
@@ -221,13 +222,13 @@ class Session
         w.Write((byte)0xAD);
         w.Write((ushort)ack.Length);
         w.Write(ack.ToArray());
-        if (requestedSize >= 512 && requestedSize <= 32767)
+        if (sizeAccepted)
         {
             w.EnvChange(4, Encoding.Unicode.GetBytes(requestedSize.ToString()), Encoding.Unicode.GetBytes(packetSize.ToString()), true);
         }
         w.Done(0xFD, 0, 0, 0);
         Send(w);
-        if (requestedSize >= 512 && requestedSize <= 32767) packetSize = requestedSize;
+        if (sizeAccepted) packetSize = requestedSize;
         return true;
     }
 
