@@ -239,6 +239,7 @@ namespace BackEnd.Tests
             DataTable table = broker.ExecuteDataTable(CommandType.Text, "SELECT Name FROM dbo.MyTable WHERE ID = @ID", "dt",
                 new[] { new SqlParameter("@ID", db.Base) });
             Assert.Equal("first", table.Rows[0][0]);
+            Assert.Equal("dt", table.TableName);
             Assert.Equal("2", broker.ExecuteScalar(CommandType.Text, "SELECT count(*) FROM dbo.MyTable WHERE ID IN (@A, @B)",
                 new[] { new SqlParameter("@A", db.Base), new SqlParameter("@B", db.Base + 1) }));
             Assert.Equal(1, broker.ExecuteNonQuery(CommandType.Text, "INSERT INTO dbo.MyTable (ID, Name) VALUES (@ID, 'broker')",
@@ -251,14 +252,23 @@ namespace BackEnd.Tests
         [Fact]
         public void ExecuteNonQuery_GivesStoredProcedureOutputBack()
         {
+            DBEngine engine = new DBEngine();
+            engine.OtherConnString = DbFixture.ConnStr;
+            engine.BeginTrans();
+            engine.AddParameters("@strTableName", "engine" + db.Base);
+            engine.AddParameters("@intIncrement", 1);
+            engine.AddOutputParameters("@intSeqNum", BaseEnum.eDataType.Integer, 4);
+            engine.ExecuteStoredProc("sp_Gen_GetMaxSeqNo");
+            int affected = engine.GetAffectedRecord;
+            engine.EndTrans();
             IDBAccess broker = DBBrokerManager.CurrentBroker;
             SqlParameter output = new SqlParameter("@intSeqNum", SqlDbType.Int) { Direction = ParameterDirection.Output };
-            broker.ExecuteNonQuery(CommandType.StoredProcedure, "sp_Gen_GetMaxSeqNo",
-                new[] { new SqlParameter("@strTableName", "broker" + db.Base), new SqlParameter("@intIncrement", 2), output });
+            Assert.Equal(affected, broker.ExecuteNonQuery(CommandType.StoredProcedure, "sp_Gen_GetMaxSeqNo",
+                new[] { new SqlParameter("@strTableName", "broker" + db.Base), new SqlParameter("@intIncrement", 2), output }));
             Assert.Equal(2, output.Value);
             output = new SqlParameter("@intSeqNum", SqlDbType.Int) { Direction = ParameterDirection.Output };
-            broker.ExecuteNonQueryWithTrans(CommandType.StoredProcedure, "sp_Gen_GetMaxSeqNo",
-                new[] { new SqlParameter("@strTableName", "broker" + db.Base), new SqlParameter("@intIncrement", 2), output });
+            Assert.Equal(affected, broker.ExecuteNonQueryWithTrans(CommandType.StoredProcedure, "sp_Gen_GetMaxSeqNo",
+                new[] { new SqlParameter("@strTableName", "broker" + db.Base), new SqlParameter("@intIncrement", 2), output }));
             Assert.Equal(4, output.Value);
         }
 
@@ -281,15 +291,19 @@ namespace BackEnd.Tests
         }
 
         [Fact]
-        public void TransactionMethods_LeaveTheBrokerUsable()
+        public void TransactionMethods_GovernTheWorkBetweenThem()
         {
             IDBAccess broker = DBBrokerManager.CurrentBroker;
-            broker.BeginTransaction();
-            broker.BeginTransaction();
-            broker.CommitTransaction();
-            broker.BeginTransaction();
-            broker.RollbackTransaction();
-            Assert.Equal("first", broker.ExecuteScalar(CommandType.Text, "SELECT Name FROM dbo.MyTable WHERE ID = " + db.Base, null));
+            foreach (bool commit in new[] { false, true })
+            {
+                int id = db.Base + (commit ? 7 : 6);
+                broker.BeginTransaction();
+                broker.BeginTransaction();
+                broker.ExecuteNonQueryWithTrans(CommandType.Text, "INSERT INTO dbo.MyTable (ID, Name) VALUES (" + id + ", 'trans')", null);
+                Assert.Equal("trans", broker.ExecuteScalar(CommandType.Text, "SELECT Name FROM dbo.MyTable WHERE ID = " + id, null));
+                if (commit) broker.CommitTransaction(); else broker.RollbackTransaction();
+                Assert.Equal(commit ? "1" : "0", broker.ExecuteScalar(CommandType.Text, "SELECT count(*) FROM dbo.MyTable WHERE ID = " + id, null));
+            }
         }
 
         [Fact]

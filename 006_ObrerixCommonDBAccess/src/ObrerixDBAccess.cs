@@ -731,7 +731,6 @@ namespace Obrerix.Common.DBAccess
                 if (cmdType == CommandType.StoredProcedure)
                 {
                     blnSuccess = SingleDBE.ExecuteStoredProc(cmdText);
-                    GetOutputValues(SingleDBE, commandParameters);
                 }
                 else
                 {
@@ -748,6 +747,8 @@ namespace Obrerix.Common.DBAccess
                 {
                     result = -1;    // 执行错误
                 }
+                // Read after the count, because reading an output value resets it.
+                if (cmdType == CommandType.StoredProcedure) GetOutputValues(SingleDBE, commandParameters);
                 SingleDBE.EndTrans();
             }
             catch (Exception ex)
@@ -762,21 +763,21 @@ namespace Obrerix.Common.DBAccess
         }
 
         /// <summary>
-        /// Runs on the shared engine. On an exception it does not roll back; callers are expected
-        /// to call RollbackTransaction.
+        /// Runs on the shared engine, inside the transaction that BeginTransaction began, or else in
+        /// a transaction of its own that it commits. On an exception it does not roll back; callers
+        /// are expected to call RollbackTransaction.
         /// </summary>
         public int ExecuteNonQueryWithTrans(CommandType cmdType, string cmdText, SqlParameter[] commandParameters)
         {
             int result = 0;
             try
             {
-                dbEngine.BeginTrans();
+                if (!blnBeginTrans) dbEngine.BeginTrans();
                 AddParameters(dbEngine, commandParameters);
                 bool blnSuccess = true;
                 if (cmdType == CommandType.StoredProcedure)
                 {
                     blnSuccess = dbEngine.ExecuteStoredProc(cmdText);
-                    GetOutputValues(dbEngine, commandParameters);
                 }
                 else
                 {
@@ -791,7 +792,8 @@ namespace Obrerix.Common.DBAccess
                 {
                     result = -1;    // 执行错误
                 }
-                dbEngine.EndTrans();
+                if (cmdType == CommandType.StoredProcedure) GetOutputValues(dbEngine, commandParameters);
+                if (!blnBeginTrans) dbEngine.EndTrans();
             }
             catch (Exception ex)
             {
@@ -816,12 +818,13 @@ namespace Obrerix.Common.DBAccess
         }
 
         /// <summary>
-        /// Opens and ends a transaction on the shared engine around a single-value query.
+        /// Runs a single-value query on the shared engine, inside the transaction that
+        /// BeginTransaction began, or else in a transaction of its own that it opens and ends.
         /// Parameters, when given, are added after the transaction begins.
         /// </summary>
         public object ExecuteScalar(CommandType cmdType, string cmdText, SqlParameter[] commandParameters)
         {
-            dbEngine.BeginTrans(); 
+            if (!blnBeginTrans) dbEngine.BeginTrans(); 
             if (commandParameters != null)
             {
                 AddParameters(dbEngine, commandParameters);
@@ -830,11 +833,11 @@ namespace Obrerix.Common.DBAccess
             if (cmdType == CommandType.StoredProcedure)
             {
                 object objStoredProc = dbEngine.RetrieveByStoredProc(cmdText, BaseEnum.eReturnDataType.SingleString);
-                dbEngine.EndTrans(); 
+                if (!blnBeginTrans) dbEngine.EndTrans(); 
                 return objStoredProc;
             }
             object objSQL = dbEngine.RetrieveBySQL(cmdText, BaseEnum.eReturnDataType.SingleString);
-            dbEngine.EndTrans();
+            if (!blnBeginTrans) dbEngine.EndTrans();
             return objSQL;
         }
 
@@ -844,12 +847,13 @@ namespace Obrerix.Common.DBAccess
         }
 
         /// <summary>
-        /// The engine result is cast to DataTable, so a non-table result throws
-        /// InvalidCastException before EndTrans runs.
+        /// Like ExecuteScalar, it runs inside a begun transaction or in one of its own. The engine
+        /// result is cast to DataTable, so a non-table result throws InvalidCastException before
+        /// EndTrans runs.
         /// </summary>
         public DataTable ExecuteDataTable(CommandType cmdType, string cmdText, string dataTableName, SqlParameter[] commandParameters)
         {
-            dbEngine.BeginTrans();
+            if (!blnBeginTrans) dbEngine.BeginTrans();
             if (commandParameters != null)
             {
                 AddParameters(dbEngine, commandParameters);
@@ -864,7 +868,8 @@ namespace Obrerix.Common.DBAccess
             {
                objResult = (DataTable) dbEngine.RetrieveBySQL(cmdText, BaseEnum.eReturnDataType.DataTable);
             }
-            dbEngine.EndTrans();
+            objResult.TableName = dataTableName;
+            if (!blnBeginTrans) dbEngine.EndTrans();
             return objResult;
         }
 
