@@ -163,6 +163,7 @@ namespace BackEnd.Tests
         public void RoundAmountbyDecimal_AndRoundDecimal()
         {
             Assert.Equal(1.24m, Rounding.RoundAmountbyDecimal(1.231m, 2, RoundingConstant.eRoundType.RoundUp));
+            Assert.Equal(1.21m, Rounding.RoundAmountbyDecimal(1.207m, 2, RoundingConstant.eRoundType.RoundUp));
             Assert.Equal(1.23m, Rounding.RoundAmountbyDecimal(1.23m, 2, RoundingConstant.eRoundType.RoundUp));
             Assert.Equal(-1.23m, Rounding.RoundAmountbyDecimal(-1.239m, 2, RoundingConstant.eRoundType.RoundDown));
             Assert.Equal(1.23m, Rounding.RoundAmountbyDecimal(1.239m, 2, RoundingConstant.eRoundType.NoRound));

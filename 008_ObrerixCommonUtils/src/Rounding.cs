@@ -81,7 +81,6 @@ namespace Obrerix.CommonUtils
         public static Decimal RoundAmountbyDecimal(decimal decAmount, Int32 intDecPoint, RoundingConstant.eRoundType RndType)
         {
             decimal dbAmount = new decimal(0);
-            decimal decOffset = 0.5m;
             decimal decMulVal = new decimal(0);
             int intTemp = 0;
             int intSign = 1;
@@ -97,10 +96,8 @@ namespace Obrerix.CommonUtils
             decMulVal = (decimal)Math.Pow(10, intDecPoint);
             //discard 10 cents
             dbAmount = decAmount * decMulVal;
-            // The int cast limits the scaled amount to the int range; whole values take no offset
-            // so RoundUp leaves them unchanged.
+            // The int cast limits the scaled amount to the int range.
             int nTemp = (int)dbAmount;
-            if(dbAmount == nTemp) decOffset = 0;
             switch (RndType)
             {
                 case RoundingConstant.eRoundType.NoRound:
@@ -111,9 +108,8 @@ namespace Obrerix.CommonUtils
                     dbAmount = RoundDecimal(decAmount, intDecPoint);
                     break;
                 case RoundingConstant.eRoundType.RoundUp:
-                    // Half a unit is added before Ceiling, so 1.231 at 2 places becomes 123.6 and
-                    // then 1.24.
-                    dbAmount += decOffset; 
+                    // Ceiling takes any fraction up to the next unit, so 1.231 and 1.207 at 2 places
+                    // become 1.24 and 1.21.
                     intTemp = (int)Math.Ceiling(dbAmount);
                     dbAmount = (decimal)intTemp / decMulVal;
                     break;
