@@ -43,8 +43,8 @@ class ResultSet
 /// <summary>One client connection: TDS messages in, PostgreSQL work, TDS tokens out.</summary>
 class Session
 {
-    const byte DoneMore = 0x01, DoneError = 0x02, DoneCount = 0x10, DoneAttn = 0x20;
-    const ushort CmdSelect = 0xC1, CmdOther = 0xC3;
+    internal const byte DoneMore = 0x01, DoneError = 0x02, DoneCount = 0x10, DoneAttn = 0x20;
+    internal const ushort CmdSelect = 0xC1, CmdOther = 0xC3;
 
     readonly TcpClient client;
     readonly NetworkStream stream;
@@ -258,14 +258,21 @@ class Session
         }
         catch (Exception ex)
         {
-            w = new TdsWriter();
-            w.Error(50000, 16, Message(ex));
-            w.Done(0xFD, DoneError, 0, 0);
+            w = ErrorReply(50000, ex, 0xFD);
         }
         Send(w);
     }
 
     static string Message(Exception ex) => ex is PostgresException pg ? pg.MessageText : ex.Message;
+
+    /// <summary>The reply to a failed request: the error, then a DONE that marks it failed.</summary>
+    static TdsWriter ErrorReply(int number, Exception ex, byte doneToken)
+    {
+        var w = new TdsWriter();
+        w.Error(number, 16, Message(ex));
+        w.Done(doneToken, DoneError, 0, 0);
+        return w;
+    }
 
     void Rpc(byte[] msg)
     {
@@ -331,9 +338,7 @@ class Session
         }
         catch (Exception ex)
         {
-            w = new TdsWriter();
-            w.Error(ex is KeyNotFoundException ? 2812 : 50000, 16, Message(ex));
-            w.Done(0xFE, DoneError, 0, 0);
+            w = ErrorReply(ex is KeyNotFoundException ? 2812 : 50000, ex, 0xFE);
         }
         Send(w);
     }
@@ -422,9 +427,7 @@ class Session
         }
         catch (Exception ex)
         {
-            w = new TdsWriter();
-            w.Error(50000, 16, Message(ex));
-            w.Done(0xFD, DoneError, 0, 0);
+            w = ErrorReply(50000, ex, 0xFD);
         }
         Send(w);
     }
@@ -540,7 +543,7 @@ class TdsWriter : BinaryWriter
             Write((byte)0xD1);
             for (int i = 0; i < row.Length; i++) set.Types[i].WriteValue(this, row[i]);
         }
-        Done(doneToken, 0x01 | 0x10, 0xC1, set.Rows.Count);
+        Done(doneToken, Session.DoneMore | Session.DoneCount, Session.CmdSelect, set.Rows.Count);
     }
 }
 
