@@ -55,7 +55,7 @@ namespace BackEnd.Tests
         private readonly DbFixture db;
         public DBEngineTests(DbFixture db) { this.db = db; }
 
-        private static DBEngine Engine()
+        internal static DBEngine Engine()
         {
             DBEngine engine = new DBEngine();
             engine.OtherConnString = DbFixture.ConnStr;
@@ -252,9 +252,7 @@ namespace BackEnd.Tests
         [Fact]
         public void ExecuteNonQuery_GivesStoredProcedureOutputBack()
         {
-            DBEngine engine = new DBEngine();
-            engine.OtherConnString = DbFixture.ConnStr;
-            engine.BeginTrans();
+            DBEngine engine = DBEngineTests.Engine();
             engine.AddParameters("@strTableName", "engine" + db.Base);
             engine.AddParameters("@intIncrement", 1);
             engine.AddOutputParameters("@intSeqNum", BaseEnum.eDataType.Integer, 4);
