@@ -70,15 +70,7 @@ namespace Obrerix.Common.Logging {
         /// <param name="level">日志记录级别</param>
         /// <param name="message">消息内容</param>
         /// <param name="param">传入参数</param>
-        public virtual void WriteLog(string logSource, LogLevel level, string message, params object[] param) {
-            try {
-                string strMessage = string.Format(message, param);
-                // Single formatted message, followed by a line break.
-                WriteLog(logSource, level, LogSeparator.CreateInstance("\r\n"), strMessage);
-            } catch (Exception ex) {
-                throw new ApplicationException(ex.Message);
-            }
-        }
+        public virtual void WriteLog(string logSource, LogLevel level, string message, params object[] param) { }
         /// <summary>
         /// 写入日志
         /// </summary>
@@ -92,27 +84,7 @@ namespace Obrerix.Common.Logging {
         /// </summary>
         /// <param name="logSource">日志来源</param>
         /// <param name="ex">异常信息</param>
-        public virtual void WriteLog(string logSource, Exception ex) {
-            try {
-                string trace = ex.StackTrace;
-                if (trace != null) {
-                    // Keeps the text between the first " at " and the first " in ", i.e. the first
-                    // frame without its file part. Without file info " in " is missing, length is
-                    // negative and the whole trace is kept.
-                    int length = ex.StackTrace.IndexOf(" in ") - ex.StackTrace.IndexOf(" at ");
-                    if (length > 0)
-                        trace = ex.StackTrace.Substring(ex.StackTrace.IndexOf(" at "), length);
-                } else
-                    trace = "";
-                // Writes the trimmed trace and the message as separate parts, each followed by a
-                // line break.
-                this.WriteLog(logSource, LogLevel.Exception, LogSeparator.CreateInstance("\r\n"), trace, ex.Message);
-            } catch (Exception exLog) {
-                // Rethrows as ApplicationException with only the message; the original stack is
-                // lost.
-                throw new ApplicationException(exLog.Message);
-            }
-        }
+        public virtual void WriteLog(string logSource, Exception ex) { }
 
         /// <summary>
         /// Builds a new T and, only when T is exactly this object's runtime type, copies every

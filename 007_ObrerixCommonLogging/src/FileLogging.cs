@@ -37,6 +37,21 @@ namespace Obrerix.Common.Logging {
         /// <summary>
         /// 写入日志
         /// </summary>
+        /// <param name="level">日志记录级别</param>
+        /// <param name="message">消息内容</param>
+        /// <param name="param">传入参数</param>
+        public override void WriteLog(string logSource, LogLevel level, string message, params object[] param) {
+            try {
+                string strMessage = string.Format(message, param);
+                // Single formatted message, followed by a line break.
+                WriteLog(logSource, level, LogSeparator.CreateInstance("\r\n"), strMessage);
+            } catch (Exception ex) {
+                throw new ApplicationException(ex.Message);
+            }
+        }
+        /// <summary>
+        /// 写入日志
+        /// </summary>
         /// <param name="level">日志级别</param>
         /// <param name="separator">分隔符</param>
         /// <param name="messages">消息内容</param>
@@ -84,6 +99,27 @@ namespace Obrerix.Common.Logging {
                 throw new ApplicationException(ex.Message);
             }
         }
+        /// <summary>
+        /// 写入日志
+        /// </summary>
+        /// <param name="ex">异常信息</param>
+        public override void WriteLog(string logSource, Exception ex) {
+            try {
+                string trace = ex.StackTrace;
+                if (trace != null) {
+                    // Same trace trimming as the event writer: first " at " up to first " in ", or
+                    // the whole trace when there is no " in ".
+                    int length = ex.StackTrace.IndexOf(" in ") - ex.StackTrace.IndexOf(" at ");
+                    if (length > 0)
+                        trace = ex.StackTrace.Substring(ex.StackTrace.IndexOf(" at "), length);
+                } else
+                    trace = "";
+                this.WriteLog(logSource, LogLevel.Exception, LogSeparator.CreateInstance("\r\n"), trace, ex.Message);
+            } catch (Exception exLog) {
+                throw new ApplicationException(exLog.Message);
+            }
+        }
+
         #endregion
 
         /// <summary>

@@ -12,6 +12,17 @@ namespace Obrerix.Common.Logging {
         /// <summary>
         /// 写入日志
         /// </summary>
+        public override void WriteLog(string logSource, LogLevel level, string message, params object[] param) {
+            try {
+                string strMessage = string.Format(message, param);
+                WriteLog(logSource, level, LogSeparator.CreateInstance("\r\n"), strMessage);
+            } catch (Exception ex) {
+                throw new ApplicationException(ex.Message);
+            }
+        }
+        /// <summary>
+        /// 写入日志
+        /// </summary>
         public override void WriteLog(string logSource, LogLevel level, LogSeparator separator, params object[] messages) {
             try {
                 // Same source and level filters as the file writer; mismatches return silently.
@@ -34,6 +45,23 @@ namespace Obrerix.Common.Logging {
                 }
             } catch (Exception ex) {
                 throw new ApplicationException(ex.Message);
+            }
+        }
+        /// <summary>
+        /// 写入日志
+        /// </summary>
+        public override void WriteLog(string logSource, Exception ex) {
+            try {
+                string trace = ex.StackTrace;
+                if (trace != null) {
+                    int length = ex.StackTrace.IndexOf(" in ") - ex.StackTrace.IndexOf(" at ");
+                    if (length > 0)
+                        trace = ex.StackTrace.Substring(ex.StackTrace.IndexOf(" at "), length);
+                } else
+                    trace = "";
+                this.WriteLog(logSource, LogLevel.Exception, LogSeparator.CreateInstance("\r\n"), trace, ex.Message);
+            } catch (Exception exLog) {
+                throw new ApplicationException(exLog.Message);
             }
         }
         #endregion

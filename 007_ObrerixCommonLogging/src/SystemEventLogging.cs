@@ -26,6 +26,32 @@ namespace Obrerix.Common.Logging {
         #endregion
 
         /// <summary>
+        /// 记录异常日志
+        /// </summary>
+        /// <param name="logSource"></param>
+        /// <param name="ex"></param>
+        public override void WriteLog(string logSource, Exception ex) {
+            try {
+                string trace = ex.StackTrace;
+                if (trace != null) {
+                    // Keeps the text between the first " at " and the first " in ", i.e. the first
+                    // frame without its file part. Without file info " in " is missing, length is
+                    // negative and the whole trace is kept.
+                    int length = ex.StackTrace.IndexOf(" in ") - ex.StackTrace.IndexOf(" at ");
+                    if (length > 0)
+                        trace = ex.StackTrace.Substring(ex.StackTrace.IndexOf(" at "), length);
+                } else
+                    trace = "";
+                // Writes the trimmed trace and the message as separate parts, each followed by a
+                // line break.
+                this.WriteLog(logSource, LogLevel.Exception, LogSeparator.CreateInstance("\r\n"), trace, ex.Message);
+            } catch (Exception exLog) {
+                // Rethrows as ApplicationException with only the message; the original stack is
+                // lost.
+                throw new ApplicationException(exLog.Message);
+            }
+        }
+        /// <summary>
         /// 记录日志
         /// </summary>
         /// <param name="logSource"></param>
