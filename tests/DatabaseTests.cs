@@ -86,8 +86,11 @@ namespace BackEnd.Tests
             engine = Engine();
             engine.AddParameters("@ID", db.Base + 3);
             engine.ExecuteSQL("INSERT INTO dbo.MyTable (ID) VALUES (@ID)");
+            SqlConnection conn = (SqlConnection)typeof(DBEngine).GetField("mobjCn",
+                System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(engine);
             engine.Rollback();
             Assert.Equal(0, Count(db.Base + 3));
+            Assert.Equal(ConnectionState.Closed, conn.State);
         }
 
         [Fact]

@@ -287,11 +287,14 @@ namespace Obrerix.DBUtils
     /// </summary>
     public void Rollback()
     {
-      // Rollback only drops the transaction. The connection and the command stay as they are, and
-      // without a transaction it only resets the affected-record count.
+      // Like EndTrans, Rollback closes the connection and drops every handle, so BeginTrans must be
+      // called before further work. Without a transaction it only resets the affected-record count.
       if (this.mobjTrn != null)
       {
         this.mobjTrn.Rollback();
+        this.mobjCn.Close();
+        this.mobjCn = null;
+        this.mobjCmd = null;
         this.mobjTrn = null;
       }
       else
