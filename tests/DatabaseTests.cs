@@ -308,6 +308,21 @@ namespace BackEnd.Tests
         }
 
         [Fact]
+        public void TransactionMethods_ReportTheirFailures()
+        {
+            SQLDBAccess access = new SQLDBAccess();
+            access.SetConnectionInfo(new DBConnInfo { ConnectionString = DbFixture.ConnStr.Replace("Password=obrerix", "Password=wrong") });
+            Assert.Throws<SqlException>(() => access.BeginTransaction());
+            Assert.Throws<SqlException>(() => access.ExecuteNonQueryWithTrans(CommandType.Text, "SELECT 1", null));
+
+            access.SetConnectionInfo(new DBConnInfo { ConnectionString = DbFixture.ConnStr });
+            access.BeginTransaction();
+            Assert.Throws<SqlException>(() => access.ExecuteNonQueryWithTrans(CommandType.Text, "INSERT INTO dbo.NoSuchTable VALUES (1)", null));
+            Assert.ThrowsAny<Exception>(() => access.CommitTransaction());
+            Assert.Equal("7", access.ExecuteScalar(CommandType.Text, "SELECT 7", null));
+        }
+
+        [Fact]
         public void CurrentBroker_IsOnePerThread()
         {
             IDBAccess other = null;

@@ -695,12 +695,14 @@ namespace Obrerix.Common.DBAccess
         }
 
         /// <summary>
-        /// The clone carries no connection info, so SetConnectionInfo must be called on it before
-        /// use.
+        /// The clone gets this instance's connection info and an engine of its own, with no
+        /// transaction begun.
         /// </summary>
         public IDBAccess Clone()
         {
-            return new SQLDBAccess();
+            SQLDBAccess clone = new SQLDBAccess();
+            clone.SetConnectionInfo(dbConnInfo);
+            return clone;
         }
 
         public int ExecuteNonQuery(CommandType cmdType, string cmdText, SqlParameter[] commandParameters)
@@ -737,8 +739,8 @@ namespace Obrerix.Common.DBAccess
                     blnSuccess = SingleDBE.ExecuteSQL(cmdText);
                 }
                 
-                // A false result from the engine gives -1, but the transaction is still ended, not
-                // rolled back.
+                // A false result from the engine gives -1, and the transaction is rolled back, not
+                // ended.
                 if (blnSuccess)
                 {
                     result = SingleDBE.GetAffectedRecord; 
@@ -749,7 +751,7 @@ namespace Obrerix.Common.DBAccess
                 }
                 // Read after the count, because reading an output value resets it.
                 if (cmdType == CommandType.StoredProcedure) GetOutputValues(SingleDBE, commandParameters);
-                SingleDBE.EndTrans();
+                if (blnSuccess) SingleDBE.EndTrans(); else SingleDBE.Rollback();
             }
             catch (Exception ex)
             {
@@ -793,7 +795,7 @@ namespace Obrerix.Common.DBAccess
                     result = -1;    // 执行错误
                 }
                 if (cmdType == CommandType.StoredProcedure) GetOutputValues(dbEngine, commandParameters);
-                if (!blnBeginTrans) dbEngine.EndTrans();
+                if (!blnBeginTrans) { if (blnSuccess) dbEngine.EndTrans(); else dbEngine.Rollback(); }
             }
             catch (Exception ex)
             {
@@ -1009,9 +1011,9 @@ namespace Obrerix.Common.DBAccess
                }
                catch 
                {
+                   throw;
                }
-               // The flag is set even if BeginTrans threw, because the exception is swallowed.
-               // Commit and Rollback will then act on a transaction that may not exist.
+               // The flag is set only when BeginTrans succeeded; a failure reaches the caller.
                blnBeginTrans = true;
            }
         }
@@ -1022,12 +1024,14 @@ namespace Obrerix.Common.DBAccess
             {
                 try
                 {
-                    // Errors from EndTrans are swallowed. The flag clears either way, so a later
+                    // Errors from EndTrans reach the caller. The flag clears either way, so a later
                     // BeginTransaction starts fresh.
                     dbEngine.EndTrans();
                 }
                 catch 
                 {
+                    blnBeginTrans = false;
+                    throw;
                 }
                 blnBeginTrans = false;
             }
