@@ -174,6 +174,13 @@ namespace BackEnd.Tests
             Assert.Equal(1, table.Rows.Count);
             Assert.Equal(2, engine.GetOutputParamValue("@intCount"));
             Assert.StartsWith("[2000000008]", Assert.Throws<Exception>(() => engine.GetOutputParamValue("@other")).Message);
+
+            // A procedure that only sets its output parameter returns no result set.
+            engine.AddParameters("@strTableName", "query" + db.Base);
+            engine.AddParameters("@intIncrement", 3);
+            engine.AddOutputParameters("@intSeqNum", BaseEnum.eDataType.Integer, 0);
+            Assert.Equal(0, ((DataTable)engine.ExecuteStoredProc("sp_Gen_GetMaxSeqNo", BaseEnum.eReturnDataType.DataTable)).Rows.Count);
+            Assert.Equal(3, engine.GetOutputParamValue("@intSeqNum"));
         }
 
         [Fact]

@@ -108,6 +108,8 @@ namespace BackEnd.Tests
             Assert.Equal("Data Source=db;User ID=SeMupfsxaorwjWVasBxQ2g==;Password=qQg40EdYbmAEXVdFdy+pzw==", common.GetConnString(path, "Sys"));
             Assert.Equal("Data Source=db;user id=sa;password=Pg#2026;", common.GetConnString(path, "Sys", true));
             Assert.Equal("Data Source=other;User ID=u;Password=p", common.GetConnString(path, "Sys", false, "ConnStr2"));
+            path = Xml("<Root><Sys><ConnStr>Data Source=db; User ID=SeMupfsxaorwjWVasBxQ2g==; Password=qQg40EdYbmAEXVdFdy+pzw==</ConnStr></Sys></Root>");
+            Assert.Equal("Data Source=db;user id=sa;password=Pg#2026;", common.GetConnString(path, "Sys", true));
         }
 
         [Fact]

@@ -41,6 +41,10 @@ namespace Obrerix.BaseUtils
             }
             finally
             {
+                if (objRegistryKey != null)
+                {
+                    objRegistryKey.Close();
+                }
                 objRegistryKey = null;
             }
 
@@ -369,21 +373,21 @@ namespace Obrerix.BaseUtils
 
                 for (int i = 0; i < objSplit.Length; i++)
                 {
-                    // Contains, not StartsWith, is used for the match, but the Substring below
-                    // still takes the value from a fixed offset, so the key must begin the
-                    // segment, e.g. "User ID=xyz" gives the cipher text "xyz".
+                    // Contains, not StartsWith, is used for the match, and the Substring below
+                    // takes the value from a fixed offset of the trimmed segment, so the key must
+                    // begin it, e.g. "User ID=xyz" or " User ID=xyz" gives the cipher text "xyz".
                     if (objSplit[i].ToLower().Contains(strUsernameCheck))
                     {
                         // The decrypted value is written back after a lower-case key, so "User
                         // ID=..." becomes "user id=<plain>".
-                        strUsernameCheck += objRijndael.Decrypto(objSplit[i].Substring(strUsernameCheck.Length, 
-                            objSplit[i].Length - strUsernameCheck.Length));
+                        strUsernameCheck += objRijndael.Decrypto(objSplit[i].Trim().Substring(strUsernameCheck.Length, 
+                            objSplit[i].Trim().Length - strUsernameCheck.Length));
                         objSplit[i] = strUsernameCheck;
                     }
                     else if (objSplit[i].ToLower().Contains(strPasswordCheck))
                     {
-                        strPasswordCheck += objRijndael.Decrypto(objSplit[i].Substring(strPasswordCheck.Length, 
-                            objSplit[i].Length - strPasswordCheck.Length));
+                        strPasswordCheck += objRijndael.Decrypto(objSplit[i].Trim().Substring(strPasswordCheck.Length, 
+                            objSplit[i].Trim().Length - strPasswordCheck.Length));
                         objSplit[i] = strPasswordCheck;
                     }
                 }

@@ -218,8 +218,10 @@ namespace Obrerix.BaseUtils
                 objAdtr = new SqlDataAdapter();
                 objAdtr.SelectCommand = objCmd;
                 // Fill opens no connection of its own here because the connection is already open;
-                // each result set becomes a table, and Tables[0] is the first one.
+                // each result set becomes a table, and Tables[0] is the first one. A statement with
+                // no result set gets an empty SearchResult table.
                 objAdtr.Fill(oDset, "SearchResult");
+                if (oDset.Tables.Count == 0) oDset.Tables.Add("SearchResult");
 
                 if (eReturnDataType == BaseEnum.eReturnDataType.SingleString)
                 {
@@ -463,6 +465,9 @@ namespace Obrerix.BaseUtils
                 objAdtr = new SqlDataAdapter();
                 objAdtr.SelectCommand = objCmd;
                 objAdtr.Fill(oDset, "SearchResult");
+                // A procedure with no result set, e.g. one that only sets output parameters, gets
+                // an empty SearchResult table.
+                if (oDset.Tables.Count == 0) oDset.Tables.Add("SearchResult");
 
                 if (eReturnDataType == BaseEnum.eReturnDataType.SingleString)
                 {
@@ -496,10 +501,14 @@ namespace Obrerix.BaseUtils
                 }
 
                 // Output values are kept only when output parameters were added; they are read
-                // later through GetOutputParamValue.
+                // later through GetOutputParamValue. A call without them drops earlier ones.
                 if (mobjOutParamName != null && mobjOutDataType != null && mobjOutSize != null)
                 {
                     mobjParamCol = objCmd.Parameters;
+                }
+                else
+                {
+                    mobjParamCol = null;
                 }
 
                 mintRowCount = oDset.Tables[0].Rows.Count;
