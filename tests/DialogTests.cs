@@ -88,6 +88,33 @@ namespace BackEnd.Tests
             Assert.Equal("ok:1:0", auth.ShowAuthControlPanel("Refund", 1, 0, true));
         }
 
+        [Fact]
+        public void AuthPanel_RemovedHandlerIsNotAskedAgain()
+        {
+            AuthControl auth = new AuthControl();
+            int removedCalls = 0;
+            AuthorizationHandler removed = (input, privilegeType, optionBit) => { removedCalls++; return "removed"; };
+            auth.OnAuthorise += removed;
+            WhenShown(form => Press(form, "btnNum1", "btnEnter"));
+            Assert.Equal("removed", auth.ShowAuthControlPanel("Void", 0, 0, false));
+            auth.OnAuthorise -= removed;
+            auth.OnAuthorise += Accept;
+            WhenShown(form => Press(form, "btnNum1", "btnNum2", "btnNum3", "btnEnter"));
+            Assert.Equal("ok:0:0", auth.ShowAuthControlPanel("Void", 0, 0, false));
+            Assert.Equal(1, removedCalls);
+        }
+
+        [Fact]
+        public void ResizeImage_LeavesASuppliedBitmapToTheCaller()
+        {
+            Type logic = typeof(AuthControl).Assembly.GetType("Obrerix.CommonUtils.CmnAuthControlLogic");
+            Bitmap bitmap = new Bitmap(40, 20);
+            Image thumbnail = (Image)logic.GetMethod("ResizeImage").Invoke(logic.GetMethod("GetInstance").Invoke(null, null),
+                new object[] { null, bitmap, 10, 10, true });
+            Assert.Equal(new Size(10, 5), thumbnail.Size);
+            Assert.Equal(40, bitmap.Width);
+        }
+
         private static void KeyPress(Form form, char c)
         {
             form.GetType().GetMethod("OnKeyPress", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)

@@ -159,6 +159,11 @@ namespace BackEnd.Tests
             Assert.Equal(12.30m, Rounding.RoundAmountbyRound(12.34m, 2, 5, RoundingConstant.eRoundType.RoundDown));
             Assert.Equal(12.33m, Rounding.RoundAmountbyRound(12.339m, 2, 5, RoundingConstant.eRoundType.NoRound));
             Assert.Equal(12.35m, Rounding.RoundAmountbyRound(12.35m, 2, 5, RoundingConstant.eRoundType.RoundUp));
+            // NoRound truncates even where rounding half up lands on a multiple of the unit.
+            Assert.Equal(12.34m, Rounding.RoundAmountbyRound(12.349m, 2, 5, RoundingConstant.eRoundType.NoRound));
+            // Negative amounts round by their magnitude.
+            Assert.Equal(-12.35m, Rounding.RoundAmountbyRound(-12.33m, 2, 5, RoundingConstant.eRoundType.Round54));
+            Assert.Equal(-12.35m, Rounding.RoundAmountbyRound(-12.31m, 2, 5, RoundingConstant.eRoundType.RoundUp));
         }
 
         [Fact]
@@ -167,6 +172,7 @@ namespace BackEnd.Tests
             Assert.Equal(1.24m, Rounding.RoundAmountbyDecimal(1.231m, 2, RoundingConstant.eRoundType.RoundUp));
             Assert.Equal(1.21m, Rounding.RoundAmountbyDecimal(1.207m, 2, RoundingConstant.eRoundType.RoundUp));
             Assert.Equal(1.23m, Rounding.RoundAmountbyDecimal(1.23m, 2, RoundingConstant.eRoundType.RoundUp));
+            Assert.Equal(50000000.13m, Rounding.RoundAmountbyDecimal(50000000.121m, 2, RoundingConstant.eRoundType.RoundUp));
             Assert.Equal(-1.23m, Rounding.RoundAmountbyDecimal(-1.239m, 2, RoundingConstant.eRoundType.RoundDown));
             Assert.Equal(1.23m, Rounding.RoundAmountbyDecimal(1.239m, 2, RoundingConstant.eRoundType.NoRound));
             Assert.Equal(-1.24m, Rounding.RoundAmountbyDecimal(-1.235m, 2, RoundingConstant.eRoundType.Round54));

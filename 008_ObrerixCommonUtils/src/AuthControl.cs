@@ -37,7 +37,8 @@ namespace Obrerix.CommonUtils
 
 
         /// <summary>
-        /// Handlers wait here until a panel is shown, then move onto the form.
+        /// Handlers wait here until a panel is shown, then move onto the form; removing one takes
+        /// it from both.
         /// </summary>
         private AuthorizationHandler authorizationHandler;
         public event AuthorizationHandler OnAuthorise
@@ -46,7 +47,7 @@ namespace Obrerix.CommonUtils
             [MethodImpl(MethodImplOptions.Synchronized)]
             add { authorizationHandler += value; }
             [MethodImpl(MethodImplOptions.Synchronized)]
-            remove { authorizationHandler -= value; }
+            remove { authorizationHandler -= value; objAuthCtl.OnAuthorise -= value; }
         }
 
 

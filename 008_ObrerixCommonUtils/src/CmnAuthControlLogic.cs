@@ -90,7 +90,9 @@ namespace Obrerix.CommonUtils
 
             System.Drawing.Image objThumbnail = objImgToResize.GetThumbnailImage(intNewWidth, intNewHeight, null, IntPtr.Zero);
             //　メモリリーク対策
-            objImgToResize.Dispose();
+            // Only an image loaded from the file is disposed; a supplied bitmap stays the caller's.
+            if (strOriginalFile != null)
+                objImgToResize.Dispose();
 
             return objThumbnail;
         }

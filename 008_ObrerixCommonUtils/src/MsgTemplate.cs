@@ -161,6 +161,7 @@ namespace Obrerix.CommonUtils
                     // The table has four equal columns, so spanning columns 1 and 2 places the
                     // single button in the middle half.
                     this.tblpMsgLayout.Controls.Add(this.btnAct1, 1, 2);
+                    this.btnAct1.Anchor = AnchorStyles.None;
                     this.tblpMsgLayout.SetColumnSpan(btnAct1, 2);
 
                     break;

@@ -21,6 +21,9 @@ namespace Obrerix.CommonUtils
 
             //standardise decimal point
             intDecPoint = Math.Abs(intDecPoint);
+            // Negative amounts round by their magnitude; the sign is put back on the result.
+            int intSign = decAmount < 0 ? -1 : 1;
+            decAmount = Math.Abs(decAmount);
             // Scale factor that turns the amount into whole units of the last kept decimal place,
             // e.g. 2 places gives 100.
             Decimal decMulVal = new decimal(1);
@@ -38,9 +41,9 @@ namespace Obrerix.CommonUtils
             decAmount *= decMulVal;
 
             // Fraction of a unit left over, e.g. 3/5 = 0.6; an exact multiple returns the
-            // pre-rounded amount unchanged.
+            // pre-rounded amount unchanged, except for NoRound, which always truncates.
             double db = (double)decDec / intRound;
-            if (db == 0d) return ret / decMulVal;
+            if (db == 0d && eRndType != RoundingConstant.eRoundType.NoRound) return ret / decMulVal * intSign;
             
             switch (eRndType)
             {
@@ -68,7 +71,7 @@ namespace Obrerix.CommonUtils
                     break;
             }
 
-            return ret /= decMulVal;
+            return ret / decMulVal * intSign;
         }
        
         
@@ -82,7 +85,7 @@ namespace Obrerix.CommonUtils
         {
             decimal dbAmount = new decimal(0);
             decimal decMulVal = new decimal(0);
-            int intTemp = 0;
+            decimal decTemp = 0;
             int intSign = 1;
             // change negative into positive
             if (decAmount < 0)
@@ -96,8 +99,7 @@ namespace Obrerix.CommonUtils
             decMulVal = (decimal)Math.Pow(10, intDecPoint);
             //discard 10 cents
             dbAmount = decAmount * decMulVal;
-            // The int cast limits the scaled amount to the int range.
-            int nTemp = (int)dbAmount;
+            decimal nTemp = decimal.Truncate(dbAmount);
             switch (RndType)
             {
                 case RoundingConstant.eRoundType.NoRound:
@@ -110,12 +112,12 @@ namespace Obrerix.CommonUtils
                 case RoundingConstant.eRoundType.RoundUp:
                     // Ceiling takes any fraction up to the next unit, so 1.231 and 1.207 at 2 places
                     // become 1.24 and 1.21.
-                    intTemp = (int)Math.Ceiling(dbAmount);
-                    dbAmount = (decimal)intTemp / decMulVal;
+                    decTemp = Math.Ceiling(dbAmount);
+                    dbAmount = decTemp / decMulVal;
                     break;
                 case RoundingConstant.eRoundType.RoundDown:
-                    intTemp = (int)dbAmount; 
-                    dbAmount = (decimal)intTemp / decMulVal;
+                    decTemp = decimal.Truncate(dbAmount);
+                    dbAmount = decTemp / decMulVal;
                     break;
             }
 
