@@ -109,10 +109,26 @@ namespace BackEnd.Tests
             Assert.Contains("<Id>" + id + "</Id>", text);
             Assert.Contains("<Information>", text);
             Assert.Null(SqlRow(id));
+
+            // Entries queued together, one with an XML declaration, and an exception, which is not
+            // one XML element, all reach the file.
+            for (int i = 0; i < 20; i++)
+            {
+                LoggingManager.WriteLog("XmlSource", LogLevel.Warning, "<Order><Id>{0}-{1}</Id></Order>", id, i);
+            }
+            LoggingManager.WriteLog("XmlSource", LogLevel.Warning, "<?xml version=\"1.0\"?><Order><Id>{0}-decl</Id></Order>", id);
+            try { throw new InvalidOperationException(id + "-ex"); }
+            catch (Exception ex) { LoggingManager.WriteLog("XmlSource", ex); }
+            Assert.Contains("<Id>" + id + "-decl</Id>", Wait(path, before, id + "-decl"));
+            Assert.Contains("<Message>", Wait(path, before, id + "-ex"));
+            for (int i = 0; i < 20; i++)
+            {
+                Assert.Contains("<Id>" + id + "-" + i + "</Id>", Wait(path, before, "<Id>" + id + "-" + i + "</Id>"));
+            }
         }
 
         [Fact]
-        public void WriteLog_WithSource_WritesToTheEventLog()
+        public void WriteLog_WritesToTheEventLog_WithOrWithoutSource()
         {
             string id = Guid.NewGuid().ToString();
             LoggingManager.WriteLog("BackEndTests", LogLevel.Error, "event {0}", id);
@@ -121,6 +137,13 @@ namespace BackEnd.Tests
             Assert.NotNull(entry);
             Assert.Equal("BackEndTests", entry.Source);
             Assert.Equal(EventLogEntryType.Error, entry.EntryType);
+
+            // Without a source the entry goes under the writer's own.
+            LoggingManager.WriteLog(LogLevel.Warning, "plain {0}", id);
+            entry = EventLog.GetEventLogs().SelectMany(log => log.Entries.Cast<EventLogEntry>())
+                .FirstOrDefault(e => e.Message.Contains("plain " + id));
+            Assert.NotNull(entry);
+            Assert.Equal("BackEndTests", entry.Source);
         }
 
         [Fact]

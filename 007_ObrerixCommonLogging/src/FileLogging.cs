@@ -287,17 +287,17 @@ namespace Obrerix.Common.Logging {
         XmlElement xmlElement = null;
         XmlElement xmlENew = null;
         /// <summary>
-        /// Queued like the text writer; the message must be one XML element, which is appended
-        /// under the root's child for this level.
+        /// Queued like the text writer; the message is one XML element, which is appended under the
+        /// root's child for this level. Other text is kept as the text of a Message element.
         /// </summary>
         private bool WriteXmlFile(string fileName, LogLevel level, string message) {
             ThreadPool.QueueUserWorkItem(obj => {
-                string msgHead = "XML";
-                StringBuilder strXmlFile;
-                // The exists check runs outside the lock, so two threads may both create the
-                // skeleton; the later one overwrites the first.
-                if (!File.Exists(fileName)) {
-                    lock (locker) {
+                // The whole entry is written under the lock: the exists check, so only one thread
+                // creates the skeleton, and the document fields shared by all queued items.
+                lock (locker) {
+                    string msgHead = "XML";
+                    StringBuilder strXmlFile;
+                    if (!File.Exists(fileName)) {
                         strXmlFile = new StringBuilder();
                         strXmlFile.AppendLine(string.Format("<{0}>", msgHead));
                         strXmlFile.AppendLine(string.Format("   <{0}>", level.ToString()));
@@ -313,36 +313,37 @@ namespace Obrerix.Common.Logging {
                             fs.Close();
                         }
                     }
-                }
 
-                // The document fields are shared by all queued items and used outside the lock, so
-                // concurrent entries may overwrite each other's state.
-                if (xmlDoc == null)
-                    xmlDoc = new XmlDocument();
-                xmlDoc.XmlResolver = null;
-                xmlDoc.Load(fileName);
-                if (xmlDoc[msgHead][level.ToString()] == null) {
-                    xmlElement = xmlDoc.CreateElement(level.ToString());
-                    xmlDoc[msgHead].AppendChild(xmlElement);
-                }
-                xmlDNew = new XmlDocument();
-                xmlDNew.XmlResolver = null;
-                // Non-XML text throws here, inside a pool thread, where no caller catches it.
-                xmlDNew.LoadXml(message);
-                string msgNodeName = xmlDNew.ChildNodes[0].Name;
-                xmlENew = xmlDoc.CreateElement(msgNodeName);
-                //判断日志记录内容是否为Xml格式
-                if (xmlDNew.ChildNodes[0].ChildNodes[0].HasChildNodes) {
-                    foreach (XmlElement item in xmlDNew.ChildNodes[0].ChildNodes) {
-                        xmlElement = xmlDoc.CreateElement(item.Name);
-                        xmlElement.InnerText = item.InnerText;
-                        xmlENew.AppendChild(xmlElement);
+                    if (xmlDoc == null)
+                        xmlDoc = new XmlDocument();
+                    xmlDoc.XmlResolver = null;
+                    xmlDoc.Load(fileName);
+                    if (xmlDoc[msgHead][level.ToString()] == null) {
+                        xmlElement = xmlDoc.CreateElement(level.ToString());
+                        xmlDoc[msgHead].AppendChild(xmlElement);
                     }
-                } else
-                    xmlENew.InnerText = xmlDNew.ChildNodes[0].ChildNodes[0].InnerText;
+                    xmlDNew = new XmlDocument();
+                    xmlDNew.XmlResolver = null;
+                    try {
+                        xmlDNew.LoadXml(message);
+                    } catch (XmlException) {
+                        // An exception, plain text or several parts are not one element.
+                        xmlDNew.LoadXml("<Message/>");
+                        xmlDNew.DocumentElement.InnerText = message;
+                    }
+                    string msgNodeName = xmlDNew.DocumentElement.Name;
+                    xmlENew = xmlDoc.CreateElement(msgNodeName);
+                    //判断日志记录内容是否为Xml格式
+                    if (xmlDNew.DocumentElement.HasChildNodes && xmlDNew.DocumentElement.ChildNodes[0].HasChildNodes) {
+                        foreach (XmlElement item in xmlDNew.DocumentElement.ChildNodes) {
+                            xmlElement = xmlDoc.CreateElement(item.Name);
+                            xmlElement.InnerText = item.InnerText;
+                            xmlENew.AppendChild(xmlElement);
+                        }
+                    } else
+                        xmlENew.InnerText = xmlDNew.DocumentElement.InnerText;
 
-                xmlDoc[msgHead][level.ToString()].AppendChild(xmlENew);
-                lock (locker) {
+                    xmlDoc[msgHead][level.ToString()].AppendChild(xmlENew);
                     // Save overwrites the whole file with the in-memory document.
                     xmlDoc.Save(fileName);
                 }

@@ -79,8 +79,9 @@ namespace Obrerix.Common.Logging {
         public override void WriteLog(string logSource, LogLevel level, LogSeparator separator, params object[] messages) {
             try {
                 // Filter on this writer's own source first, then on its configured level list;
-                // either mismatch drops the entry silently.
-                if (!string.IsNullOrEmpty(LogSource) && LogSource != logSource) return;
+                // either mismatch drops the entry silently. An entry without a source is written
+                // under the configured one.
+                if (!string.IsNullOrEmpty(LogSource) && !string.IsNullOrEmpty(logSource) && LogSource != logSource) return;
                 if (!string.IsNullOrEmpty(LogLevels) && LogLevels.Split(new char[] { ',' }).ToList().IndexOf(level.ToString()) < 0) return;
                 this.InitEventLogObject();
                 // The entry is written under the configured source name, not the caller's; with an
@@ -143,6 +144,9 @@ namespace Obrerix.Common.Logging {
         /// category is not applied.
         /// </summary>
         private void InitEventLogObject() {
+            // The previous write's EventLog is released before it is replaced.
+            if (eventLog != null)
+                eventLog.Dispose();
             if (string.IsNullOrEmpty(LogSystemEventCategory)) {
                 eventLog = new EventLog();
             } else {
@@ -150,6 +154,7 @@ namespace Obrerix.Common.Logging {
                 if (!EventLog.SourceExists(LogSource)) {
                     EventLog.CreateEventSource(LogSource, LogSystemEventCategory);
                 } else {
+                    eventLog.Dispose();
                     eventLog = new EventLog();
                 }
             }
