@@ -376,18 +376,19 @@ namespace Obrerix.BaseUtils
                     // Contains, not StartsWith, is used for the match, and the Substring below
                     // takes the value from a fixed offset of the trimmed segment, so the key must
                     // begin it, e.g. "User ID=xyz" or " User ID=xyz" gives the cipher text "xyz".
+                    string strSegment = objSplit[i].Trim();
                     if (objSplit[i].ToLower().Contains(strUsernameCheck))
                     {
                         // The decrypted value is written back after a lower-case key, so "User
                         // ID=..." becomes "user id=<plain>".
-                        strUsernameCheck += objRijndael.Decrypto(objSplit[i].Trim().Substring(strUsernameCheck.Length, 
-                            objSplit[i].Trim().Length - strUsernameCheck.Length));
+                        strUsernameCheck += objRijndael.Decrypto(strSegment.Substring(strUsernameCheck.Length, 
+                            strSegment.Length - strUsernameCheck.Length));
                         objSplit[i] = strUsernameCheck;
                     }
                     else if (objSplit[i].ToLower().Contains(strPasswordCheck))
                     {
-                        strPasswordCheck += objRijndael.Decrypto(objSplit[i].Trim().Substring(strPasswordCheck.Length, 
-                            objSplit[i].Trim().Length - strPasswordCheck.Length));
+                        strPasswordCheck += objRijndael.Decrypto(strSegment.Substring(strPasswordCheck.Length, 
+                            strSegment.Length - strPasswordCheck.Length));
                         objSplit[i] = strPasswordCheck;
                     }
                 }

@@ -1005,14 +1005,7 @@ namespace Obrerix.Common.DBAccess
         {
            if (!blnBeginTrans)
            {
-               try
-               {
-                   dbEngine.BeginTrans();
-               }
-               catch 
-               {
-                   throw;
-               }
+               dbEngine.BeginTrans();
                // The flag is set only when BeginTrans succeeded; a failure reaches the caller.
                blnBeginTrans = true;
            }
@@ -1028,12 +1021,10 @@ namespace Obrerix.Common.DBAccess
                     // BeginTransaction starts fresh.
                     dbEngine.EndTrans();
                 }
-                catch 
+                finally
                 {
                     blnBeginTrans = false;
-                    throw;
                 }
-                blnBeginTrans = false;
             }
         }
 

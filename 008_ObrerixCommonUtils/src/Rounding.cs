@@ -99,7 +99,6 @@ namespace Obrerix.CommonUtils
             decMulVal = (decimal)Math.Pow(10, intDecPoint);
             //discard 10 cents
             dbAmount = decAmount * decMulVal;
-            decimal nTemp = decimal.Truncate(dbAmount);
             switch (RndType)
             {
                 case RoundingConstant.eRoundType.NoRound:
