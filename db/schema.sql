@@ -1,5 +1,6 @@
--- Schema of the database that 001, 002, 004 and the libraries use, in PostgreSQL's dialect (the
--- SQL Server stand-in in stubs/ runs every statement on PostgreSQL). Loaded by stubs/start.sh.
+-- Schema of the database that TestOldDB, FrmTestSourceCode, TestDBForWinform and the libraries use,
+-- in PostgreSQL's dialect (the SQL Server stand-in in stubs/ runs every statement on PostgreSQL).
+-- Loaded by stubs/start.sh.
 CREATE SCHEMA IF NOT EXISTS dbo;
 
 -- The table the programs query.

@@ -16,7 +16,7 @@ namespace DialogExample
 
         private Program()
         {
-            Text = "008 example";
+            Text = "CommonUtils example";
             ClientSize = new Size(380, 140);
             Button btnMessage = new Button { Name = "btnMessage", Text = "Message", Location = new Point(10, 10), Size = new Size(170, 60) };
             Button btnAuth = new Button { Name = "btnAuth", Text = "Authorise", Location = new Point(200, 10), Size = new Size(170, 60) };
