@@ -290,7 +290,7 @@ namespace BackEnd.Tests
         }
 
         [Fact]
-        public void DirectQueries_002And004_ReadTheConnectionStringSetting()
+        public void DirectQueries_FrmTestSourceCodeAndTestDBForWinform_ReadTheConnectionStringSetting()
         {
             foreach (Type form in new[] { typeof(FrmTestSourceCode.frmTest), typeof(TestDBForWinform.FrmTest) })
             {

@@ -31,7 +31,7 @@ namespace BackEnd.Tests
         }
 
         [Fact]
-        public void ConvertEntity_002_FillsPropertiesByColumnNameIgnoringCase()
+        public void ConvertEntity_FrmTestSourceCode_FillsPropertiesByColumnNameIgnoringCase()
         {
             var list = new object().ConvertEntity<Item>(Table());
             Assert.Equal(2, list.Count);
@@ -40,7 +40,7 @@ namespace BackEnd.Tests
         }
 
         [Fact]
-        public void ConvertEntity_003_FillsPropertiesByColumnNameIgnoringCase_AndRefusesDBNull()
+        public void ConvertEntity_TestConvertTableToList_FillsPropertiesByColumnNameIgnoringCase_AndRefusesDBNull()
         {
             DataTable table = new DataTable();
             table.Columns.Add("PROMID", typeof(int));
@@ -54,7 +54,7 @@ namespace BackEnd.Tests
         }
 
         [Fact]
-        public void TestException_003_PrintsMessageInnerErrorAndStackTrace()
+        public void TestException_TestConvertTableToList_PrintsMessageInnerErrorAndStackTrace()
         {
             TextWriter console = Console.Out;
             StringWriter output = new StringWriter();
