@@ -192,14 +192,13 @@ namespace Obrerix.DBUtils
       // This throws unless a stored procedure with output parameters has run since BeginTrans.
       if (mobjParamCol == null || this.mobjParamCol.Count == 0)
       {
-        throw new Exception("[3000000005] Obrerix.DBUtils.DBEngine.GetOutputParamValue: There is no output parameter in the output parameter collection.");
+        throw new Exception(MessageElement.strEmptyOutParam);
       }
 
       if (this.mobjParamCol.Contains(strParamName) == false)
       {
         // The lookup uses the name exactly as it was given to AddOutputParameters.
-        throw new Exception("[3000000006] Obrerix.DBUtils.DBEngine.GetOutputParamValue: An SqlParameter with ParameterName @strParamName is not contained by this SqlParameterCollection."
-            .Replace("@strParamName", strParamName));
+        throw new Exception(MessageElement.strInvalidOutParamVal.Replace("@strParamName", strParamName));
       }
       return this.mobjParamCol[strParamName].Value;
     }
@@ -219,12 +218,12 @@ namespace Obrerix.DBUtils
       {
         if (this.mstrXMLPath == null)
         {
-          throw new Exception("[3000000001] Obrerix.DBUtils.DBEngine.BeginTrans: XML Path is empty, please provides correct XML path. Please contact administrator for the errors.");
+          throw new Exception(MessageElement.strEmptyXmlPathBeginTrn);
         }
 
         if (this.mstrSystemName == null)
         {
-          throw new Exception("[3000000002] Obrerix.DBUtils.DBEngine.BeginTrans: System Name is empty, please provides correct System Name that configured in XML configuration file. Please contact administrator for the errors.");
+          throw new Exception(MessageElement.strEmptySysNameBeginTrn);
         }
 
         Common objCommon = null;
@@ -596,7 +595,7 @@ namespace Obrerix.DBUtils
             // throws, and it then takes the general catch path, which closes the connection.
             if (ds.Tables[0].Rows.Count > 1 || ds.Tables[0].Columns.Count > 1)
             {
-              throw new Exception("[3000000007] Obrerix.DBUtils.DBEngine.RetriveBySQL: Unable to return multiple columns/rows in single value return type. Please check your SQL query string.");
+              throw new Exception(MessageElement.strReturnSingleVal);
             }
             // The cell is returned as text, so numbers and dates come back as strings, and a
             // database null comes back as an empty string.
@@ -616,7 +615,6 @@ namespace Obrerix.DBUtils
         }
         else if (eReturnDataType == BaseEnum.eReturnDataType.DataTable)
         {
-          dt = new DataTable();
           // Copy gives a table that is separate from the DataSet, which is dropped below.
           dt = ds.Tables[0].Copy();
         }
@@ -725,7 +723,7 @@ namespace Obrerix.DBUtils
           {
             if (ds.Tables[0].Rows.Count > 1 || ds.Tables[0].Columns.Count > 1)
             {
-              throw new Exception("[3000000008] Obrerix.DBUtils.DBEngine.RetriveByStoredProc: Unable to return multiple columns/rows in single value return type. Please check your Stored Procedures.");
+              throw new Exception(MessageElement.strReturnSingleValSP);
             }
             strValue = ds.Tables[0].Rows[0][0].ToString();
           }
@@ -741,7 +739,6 @@ namespace Obrerix.DBUtils
         }
         else if (eReturnDataType == BaseEnum.eReturnDataType.DataTable)
         {
-          dt = new DataTable();
           dt = ds.Tables[0].Copy();
         }
 
@@ -847,7 +844,7 @@ namespace Obrerix.DBUtils
         // A database null output turns into an empty string here, and int.Parse then throws a
         // FormatException. That exception goes through the general catch, which closes the
         // connection.
-        int lngSeqNum = int.Parse(this.mobjCmd.Parameters["@intSeqNum"].Value.ToString());
+        int intSeqNum = int.Parse(this.mobjCmd.Parameters["@intSeqNum"].Value.ToString());
 
         //Clear the parameter in the command
         this.mobjCmd.Parameters.Clear();
@@ -856,7 +853,7 @@ namespace Obrerix.DBUtils
         ClearVariableValue();
 
         //Return transaction sequence number
-        return lngSeqNum;
+        return intSeqNum;
       }
       catch (SqlException)
       {
