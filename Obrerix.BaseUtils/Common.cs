@@ -277,11 +277,11 @@ namespace Obrerix.BaseUtils
                 {
                     if (eApplicationType == BaseEnum.eAppsType.WebApplication)
                     {
-                        strErrOccurs = MessageElement.strInvalidKeyWeb.Replace("[AppKey]", "GeneralXMLPath").ToString();
+                        strErrOccurs = MessageElement.strInvalidKeyWeb.Replace("[AppKey]", "GeneralXMLPath");
                     }
                     else
                     {
-                        strErrOccurs = MessageElement.strInvalidKeyWin.Replace("[AppKey]", "GeneralXMLPath").ToString();
+                        strErrOccurs = MessageElement.strInvalidKeyWin.Replace("[AppKey]", "GeneralXMLPath");
                     }
 
                     // A NullReferenceException is thrown so that the first catch below rethrows it
@@ -294,20 +294,20 @@ namespace Obrerix.BaseUtils
                     if (eApplicationType == BaseEnum.eAppsType.WebApplication)
                     {
                         strErrOccurs = MessageElement.strInvalidKeyWeb.Replace("[AppKey]", 
-                            strAppsKeyOfXMLFileName).ToString();
+                            strAppsKeyOfXMLFileName);
                     }
                     else
                     {
                         strErrOccurs = MessageElement.strInvalidKeyWin.Replace("[AppKey]", 
-                            strAppsKeyOfXMLFileName).ToString();
+                            strAppsKeyOfXMLFileName);
                     }
 
                     throw new NullReferenceException(strErrOccurs);
                 }
                 else
                 {
-                    strPath = ConfigurationManager.AppSettings["GeneralXMLPath"].ToString();
-                    strXMLFileName = ConfigurationManager.AppSettings[strAppsKeyOfXMLFileName].ToString();
+                    strPath = ConfigurationManager.AppSettings["GeneralXMLPath"];
+                    strXMLFileName = ConfigurationManager.AppSettings[strAppsKeyOfXMLFileName];
                     // The two values are joined with no separator, so GeneralXMLPath must end with
                     // one, e.g. "D:\Cfg\" + "a.xml" gives "D:\Cfg\a.xml".
                     strXMLFullPath = strPath + strXMLFileName;

@@ -151,7 +151,7 @@ namespace Obrerix.BaseUtils
             int i = 0;
             int intMethod2Counter = 0;
             string strConnString;
-            string strErrOccurs = "";
+            string strValue = "";
             Common obCm = null;
             SqlConnection objCn = null;
             SqlCommand objCmd;
@@ -236,7 +236,7 @@ namespace Obrerix.BaseUtils
                         else
                         {
                             // A database NULL becomes an empty string through ToString.
-                            strErrOccurs = oDset.Tables[0].Rows[0][0].ToString();
+                            strValue = oDset.Tables[0].Rows[0][0].ToString();
                         }
                     }
                 }
@@ -254,7 +254,6 @@ namespace Obrerix.BaseUtils
                 }
                 else if (eReturnDataType == BaseEnum.eReturnDataType.DataTable)
                 {
-                    objDtbl = new DataTable();
                     // The copy is detached from the DataSet, so the DataSet can be dropped after
                     // this.
                     objDtbl = oDset.Tables[0].Copy();
@@ -272,7 +271,7 @@ namespace Obrerix.BaseUtils
                 else if (eReturnDataType == BaseEnum.eReturnDataType.SingleString)
                 {
                     oDset = null;
-                    return strErrOccurs;
+                    return strValue;
                 }
                 else if (eReturnDataType == BaseEnum.eReturnDataType.Dictionary)
                 {
@@ -322,7 +321,7 @@ namespace Obrerix.BaseUtils
             int i = 0;
             int intMethod2Counter = 0;
             string strConnString = "";
-            string strErrOccurs = "";
+            string strValue = "";
             Common obCm = null;
             SqlConnection objCn = null;
             SqlCommand objCmd;
@@ -480,7 +479,7 @@ namespace Obrerix.BaseUtils
                         }
                         else
                         {
-                            strErrOccurs = oDset.Tables[0].Rows[0][0].ToString();
+                            strValue = oDset.Tables[0].Rows[0][0].ToString();
                         }
                     }
                 }
@@ -496,7 +495,6 @@ namespace Obrerix.BaseUtils
                 }
                 else if (eReturnDataType == BaseEnum.eReturnDataType.DataTable)
                 {
-                    objDtbl = new DataTable();
                     objDtbl = oDset.Tables[0].Copy();
                 }
 
@@ -520,7 +518,7 @@ namespace Obrerix.BaseUtils
                 else if (eReturnDataType == BaseEnum.eReturnDataType.SingleString)
                 {
                     oDset = null;
-                    return strErrOccurs;
+                    return strValue;
                 }
                 else if (eReturnDataType == BaseEnum.eReturnDataType.Dictionary)
                 {
