@@ -28,9 +28,9 @@ namespace Obrerix.Common.Logging {
         /// Shared lock object for file writes; instance-level, so two FileLogging objects writing
         /// one file do not exclude each other.
         /// </summary>
-        private LogSeparator locker;
+        private object locker;
         public FileLogging() {
-            locker = LogSeparator.CreateInstance("22");
+            locker = new object();
         }
 
         #region 写入日志
@@ -356,10 +356,10 @@ namespace Obrerix.Common.Logging {
         /// Only drops the cached XML objects; queued writes may still be running.
         /// </summary>
         public void Dispose() {
-            xmlDoc = null; ;
-            xmlDNew = null; ;
-            xmlElement = null; ;
-            xmlENew = null; ;
+            xmlDoc = null;
+            xmlDNew = null;
+            xmlElement = null;
+            xmlENew = null;
         }
     }
 }
