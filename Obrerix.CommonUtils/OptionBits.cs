@@ -78,7 +78,6 @@ namespace Obrerix.CommonUtils
                     }
                     options = tmpSb.ToString();
                 }
-                string aa = options.Substring(bitbyte - 1, 1).ToUpper();
                 //ビットを分解する
                 bitarray = BitToArray(options.Substring(bitbyte - 1, 1).ToUpper());
                 StringBuilder tmpSb1 = new StringBuilder(bitarray);
@@ -96,9 +95,9 @@ namespace Obrerix.CommonUtils
                     tmpSb1.Replace("1", value, wkbit - 1, 1);
                 }
                 //今回編集したレコードを再度ビットに戻す
-                string aaa = ArrayToBit(tmpSb1.ToString());
+                string hexDigit = ArrayToBit(tmpSb1.ToString());
                 //返す値を生成
-                result = options.Substring(0, bitbyte - 1) + aaa;
+                result = options.Substring(0, bitbyte - 1) + hexDigit;
                 // The characters after the edited one are copied back unchanged; when the edited
                 // one was last, nothing follows.
                 if (result.Length < options.Length)
